@@ -78,9 +78,10 @@ namespace EnChDictory.core
             }
             catch
             {
-                // On failure the message goes into a local dictionary and the method returns
-                // before DoFinish, so listeners are not called.
-                main.Add("message", "网络连接失败，请检查您的网络！");
+                // On failure listeners get the message alone. Its key holds a '|' before the case
+                // name, as every key does.
+                main.Add("|message", "网络连接失败，请检查您的网络！");
+                DoFinish(main);
                 return;
             }
             String bodystr = sr.ReadToEnd();
