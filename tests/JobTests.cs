@@ -108,4 +108,40 @@ public class JobTests
         Assert.Contains("\nlistBox2:\n  0. 网络连接失败，请检查您的网络！\n", screen);
         Assert.Contains("\nbaikeList:\n  0. 网络连接失败，请检查您的网络！\n", screen);
     }
+
+    [Fact]
+    public void TheSoundButtonPlaysTheWordsAudioAtTheSlidersVolume()
+    {
+        Emulator phone = Launch(ServerPort);
+        string screen = phone.Do("tap soundBtn");
+        Assert.DoesNotContain("song:", screen);
+        Assert.False(phone.Ended);
+        Search(phone, "hello");
+        phone.Do("slide voiceSilder 0.2");
+        Assert.EndsWith("\nsong: http://audio.dict.example.com/en/hello.mp3 at volume 0.2\n", phone.Do("tap soundBtn"));
+    }
+
+    [Fact]
+    public void HoldingAnAddressRowOpensTheBrowserAndAnyOtherRowTheDetailPage()
+    {
+        Emulator phone = Launch(ServerPort);
+        Search(phone, "hello");
+        Assert.StartsWith("[MainPage]\n", phone.Do("hold listBox2"));
+        phone.Do("tap listBox2 23");
+        Assert.EndsWith("\nbrowser: http://web.dict.example.com/hello\n", phone.Do("hold listBox2"));
+        phone.Do("tap listBox1 2");
+        Assert.StartsWith("[Detail]\ntextBlock (height 720): 解释：\n    int. 喂；你好\n    n. 招呼；问候\n", phone.Do("hold listBox1"));
+    }
+
+    [Fact]
+    public void DetailTogglesItsHeightOnHoldAndItsButtonGoesBack()
+    {
+        Emulator phone = Launch(ServerPort);
+        string results = Search(phone, "hello");
+        phone.Do("tap listBox1 0");
+        phone.Do("hold listBox1");
+        Assert.StartsWith("[Detail]\ntextBlock (height 800): 单词：hello\n", phone.Do("hold textBlock"));
+        Assert.StartsWith("[Detail]\ntextBlock (height 720): ", phone.Do("hold textBlock"));
+        Assert.Equal(results, phone.Do("tap backBtn"));
+    }
 }
