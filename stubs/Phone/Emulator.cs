@@ -125,13 +125,13 @@ namespace PhoneEmulator
                 screen.AppendLine("[" + page.GetType().Name + "]");
                 foreach (FrameworkElement e in page.Named)
                 {
-                    string height = double.IsNaN(e.Height) ? "" : FormattableString.Invariant($" (height {e.Height})");
                     switch (e)
                     {
                         case TextBox box:
                             screen.AppendLine(e.Name + ": " + box.Text);
                             break;
                         case TextBlock block:
+                            string height = double.IsNaN(e.Height) ? "" : FormattableString.Invariant($" (height {e.Height})");
                             screen.AppendLine(e.Name + height + ": " + Text(block));
                             break;
                         case Button button:
