@@ -64,9 +64,9 @@ namespace EnChDictory
         /// <param name="e"></param>
         private void searchBtn_Click(object sender, RoutedEventArgs e)
         {
-            // The hint text is the only marker of "no input", so this check relies on LostFocus
-            // having put it back.
-            if (textBox1.Text != enpty)
+            // The hint text or a blank box is "no input"; Enter and hover leave a blank box blank,
+            // as LostFocus has not put the hint back.
+            if (textBox1.Text != enpty && textBox1.Text.Trim() != "")
             {
                 this.clearAll();
                 this.setText("请输入查找的英语或汉语词语！");
@@ -458,12 +458,12 @@ namespace EnChDictory
                 }
                 else
                 {
-                    this.NavigationService.Navigate(new Uri("/Detail.xaml?" + queryName + "=" + (lst.SelectedItem as TextBlock).Text, UriKind.Relative));
+                    this.NavigationService.Navigate(new Uri("/Detail.xaml?" + queryName + "=" + Uri.EscapeDataString((lst.SelectedItem as TextBlock).Text), UriKind.Relative));
                 }
             }
             else 
             {
-                this.NavigationService.Navigate(new Uri("/Detail.xaml?" + queryName + "=" + (lst.SelectedItem as TextBlock).Text, UriKind.Relative));
+                this.NavigationService.Navigate(new Uri("/Detail.xaml?" + queryName + "=" + Uri.EscapeDataString((lst.SelectedItem as TextBlock).Text), UriKind.Relative));
             }
         }
 

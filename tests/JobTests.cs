@@ -1,5 +1,7 @@
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using EnChDictory;
 using PhoneEmulator;
 using Xunit;
@@ -101,12 +103,29 @@ public class JobTests
     }
 
     [Fact]
-    public void AnUnreachableServerIsReportedInEachList()
+    public void AnUnreachableServerOrAReplyThatIsNoJsonIsReportedInEachList()
     {
-        string screen = Search(Launch(FreePort()), "hello");
+        int port = FreePort();
+        string screen = Search(Launch(port), "hello");
         Assert.Contains("\n  1. 网络连接失败,请检查网络！\n", screen);
         Assert.Contains("\nlistBox2:\n  0. 网络连接失败，请检查您的网络！\n", screen);
         Assert.Contains("\nbaikeList:\n  0. 网络连接失败，请检查您的网络！\n", screen);
+
+        HttpListener listener = new HttpListener();
+        listener.Prefixes.Add("http://+:" + port + "/");
+        listener.Start();
+        Task.Run(() =>
+        {
+            while (true)
+            {
+                listener.GetContext().Response.Close(Encoding.UTF8.GetBytes("<html>Bad Gateway</html>"), false);
+            }
+        });
+        Emulator phone = Launch(port);
+        screen = Search(phone, "hello");
+        Assert.False(phone.Ended);
+        Assert.Contains("\nlistBox2:\n  0. 网络连接失败，请检查您的网络！\n", screen);
+        listener.Stop();
     }
 
     [Fact]

@@ -37,7 +37,7 @@ namespace EnChDictory.core
         {
             WebClient wc = new WebClient();
             wc.OpenReadCompleted += new OpenReadCompletedEventHandler(wc_OpenReadCompleted);
-            wc.OpenReadAsync(new Uri(string.Format("http://api.dict.cn/ws.php?utf8=true&q={0}", keys)));
+            wc.OpenReadAsync(new Uri(string.Format("http://api.dict.cn/ws.php?utf8=true&q={0}", Uri.EscapeDataString(keys))));
         }
 
         private void wc_OpenReadCompleted(object sender, OpenReadCompletedEventArgs e)
@@ -58,7 +58,7 @@ namespace EnChDictory.core
                     DoFinish(dics);
                     return;
                 }
-                using (XmlReader reader = XmlReader.Create(stream))
+                using (XmlReader reader = XmlReader.Create(stream, new XmlReaderSettings { CloseInput = true }))
                 {
                     string key = "";
                     string value = "";

@@ -60,8 +60,7 @@ namespace EnChDictory.core
         {
 
             WebClient wc = new WebClient();
-            // The keys go into the query string unescaped.
-            Uri uri = new Uri(string.Format("http://dict.qq.com/dict?q={0}", keys));
+            Uri uri = new Uri(string.Format("http://dict.qq.com/dict?q={0}", Uri.EscapeDataString(keys)));
             wc.OpenReadCompleted += new OpenReadCompletedEventHandler(wc_OpenReadCompleted);
             wc.OpenReadAsync(uri);
      
@@ -72,20 +71,22 @@ namespace EnChDictory.core
         {
             Dictionary<string, Object> main = new Dictionary<string, object>();
             StreamReader sr;
+            JToken json;
             try
             {
                  sr = new StreamReader(e.Result);
+                 String bodystr = sr.ReadToEnd();
+                 sr.Dispose();
+                 json = JToken.Parse(bodystr);
             }
             catch
             {
-                // On failure listeners get the message alone. Its key holds a '|' before the case
-                // name, as every key does.
+                // On failure, or a reply that is no JSON, listeners get the message alone. Its key
+                // holds a '|' before the case name, as every key does.
                 main.Add("|message", "网络连接失败，请检查您的网络！");
                 DoFinish(main);
                 return;
             }
-            String bodystr = sr.ReadToEnd();
-            JToken json = JToken.Parse(bodystr);
 
             // The flattened dictionary replaces main, so callers get only the numbered field
             // entries.
