@@ -52,7 +52,7 @@ namespace EnChDictory
         {
             // This only warns. The app still starts without a network, and MainPage checks again
             // before each search.
-            if (!hasInteinet)
+            if (!hasInternet)
             {
                 MessageBox.Show("本程序需要有网络支持，你的手机目前尚未接入网络！");
             }
@@ -63,7 +63,7 @@ namespace EnChDictory
         /// Checked once at launch. A network lost later is caught by the per-search check in
         /// MainPage.
         /// </summary>
-        private static bool hasInteinet
+        private static bool hasInternet
         {
             get
             {

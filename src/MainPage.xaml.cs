@@ -23,7 +23,7 @@ namespace EnChDictory
     {
         // 构造函数
 
-        const string enpty = "请输入汉字词组或英语单词";
+        const string hint = "请输入汉字词组或英语单词";
         public MainPage()
         {
             InitializeComponent();
@@ -37,7 +37,7 @@ namespace EnChDictory
         {
             // The hint text doubles as the empty state. It is cleared only when the box still
             // holds exactly that text, so typed input survives refocusing.
-            if (textBox1.Text == enpty) 
+            if (textBox1.Text == hint) 
             {
                 textBox1.Text = "";
             }
@@ -53,7 +53,7 @@ namespace EnChDictory
             // searchBtn_Click then treats as no input.
             if (textBox1.Text.Trim() == "") 
             {
-                textBox1.Text = enpty;
+                textBox1.Text = hint;
             }
         }
 
@@ -66,7 +66,7 @@ namespace EnChDictory
         {
             // The hint text or a blank box is "no input"; Enter and hover leave a blank box blank,
             // as LostFocus has not put the hint back.
-            if (textBox1.Text != enpty && textBox1.Text.Trim() != "")
+            if (textBox1.Text != hint && textBox1.Text.Trim() != "")
             {
                 this.clearAll();
                 this.setText("请输入查找的英语或汉语词语！");
@@ -86,7 +86,7 @@ namespace EnChDictory
             }
             else 
             {
-               MessageBox.Show(enpty);
+               MessageBox.Show(hint);
             }
         }
 
@@ -135,19 +135,19 @@ namespace EnChDictory
         private void bs_LoadAccomplishEvent(Dictionary<string, object> dics)
         {
             listBox1.Items.Clear();
-            foreach (string ss in dics.Keys)
+            foreach (string key in dics.Keys)
             {
                 // Keys with no index are also listed as plain strings. These rows are not
                 // TextBlocks, so holding them does nothing.
-                if (!ss.Contains("-"))
-                    listBox1.Items.Add(ss);
+                if (!key.Contains("-"))
+                    listBox1.Items.Add(key);
 
                 // After entity decoding, bold and emphasis tags are dropped and both line-break
                 // forms become CRLF.
-                string value = HttpUtility.HtmlDecode(dics[ss].ToString()).Replace("<b>","").Replace("</em>","").Replace("<em>","").Replace("</b>","").Replace("<br/>","\r\n").Replace("<br>","\r\n");
+                string value = HttpUtility.HtmlDecode(dics[key].ToString()).Replace("<b>","").Replace("</em>","").Replace("<em>","").Replace("</b>","").Replace("<br/>","\r\n").Replace("<br>","\r\n");
                  TextBlock txt = new TextBlock() { TextWrapping = TextWrapping.Wrap };
                 
-                switch (ss.Split('-')[0])
+                switch (key.Split('-')[0])
                 {
                     case "key":
                         txt.Text = "单词：" + value;
@@ -161,7 +161,7 @@ namespace EnChDictory
                         break;
                     case "audio":
                         // The audio address is taken from the raw value, not the decoded one.
-                        WordAudio = dics[ss].ToString();
+                        WordAudio = dics[key].ToString();
                         visibleSound();
                         break;
                     case "pron":
@@ -174,11 +174,11 @@ namespace EnChDictory
                         listBox1.Items.Add(  txt);
                         break;
                     case "orig":
-                        txt.Text = string.Format("例句{0}：{1}", ss.Split('-')[1], value);
+                        txt.Text = string.Format("例句{0}：{1}", key.Split('-')[1], value);
                         listBox1.Items.Add( txt);
                         break;
                     case "trans":
-                        txt.Text = string.Format("翻译{0}：{1}", ss.Split('-')[1], value);
+                        txt.Text = string.Format("翻译{0}：{1}", key.Split('-')[1], value);
                         listBox1.Items.Add( txt);
                         break;
                     case "message":
@@ -435,7 +435,7 @@ namespace EnChDictory
             // The slider value is read on every press, so a volume change applies from the next
             // playback.
             MusicPlayer player = MusicPlayer.Instance;
-            player.Volume = (float)this.voiceSilder.Value;
+            player.Volume = (float)this.voiceSlider.Value;
             player.SourceUrl = WordAudio;
             player.playSound();
         }

@@ -136,7 +136,7 @@ public class JobTests
         Assert.DoesNotContain("song:", screen);
         Assert.False(phone.Ended);
         Search(phone, "hello");
-        phone.Do("slide voiceSilder 0.2");
+        phone.Do("slide voiceSlider 0.2");
         Assert.EndsWith("\nsong: http://audio.dict.example.com/en/hello.mp3 at volume 0.2\n", phone.Do("tap soundBtn"));
     }
 

@@ -95,13 +95,13 @@ namespace EnChDictory.core
     
         }
 
-        private Dictionary<string,Object> GetDictionary(JToken tak)
+        private Dictionary<string,Object> GetDictionary(JToken token)
         {
             //遍历
             int pos = 0;
 
 
-            JTokenReader reader = new JTokenReader(tak);
+            JTokenReader reader = new JTokenReader(token);
             int lastvalue = 0;
             string lastkey = "";
 
