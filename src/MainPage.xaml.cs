@@ -193,7 +193,7 @@ namespace EnChDictory
             {
                
                 TextBlock message = new TextBlock() { TextWrapping = TextWrapping.Wrap };
-                message.Text = string.Format("未找到任何信息！");
+                message.Text = "未找到任何信息！";
                 listBox1.Items.Add(message);
                 WordAudio = "";
                 visibleSound();
@@ -378,7 +378,7 @@ namespace EnChDictory
                         if (value != "")
                         {
                             txt = new TextBlock() { TextWrapping = TextWrapping.Wrap };
-                            txt.Text = string.Format("更多详情：" + value);
+                            txt.Text = "更多详情：" + value;
                             baikeList.Items.Add(  txt);
                         }
 
@@ -395,7 +395,7 @@ namespace EnChDictory
                         else 
                         {
                             txt = new TextBlock() { TextWrapping = TextWrapping.Wrap };
-                            txt.Text = string.Format("百科：本词无百科知识！");
+                            txt.Text = "百科：本词无百科知识！";
                             baikeList.Items.Add(  txt);
                         }
                         break;
@@ -412,7 +412,7 @@ namespace EnChDictory
             if (baikeList.Items.Count <= 2)
             {
                 TextBlock txt = new TextBlock() { TextWrapping = TextWrapping.Wrap };
-                txt.Text = string.Format("百科：本词无百科知识！");
+                txt.Text = "百科：本词无百科知识！";
                 baikeList.Items.Add(  txt);
             }
 
@@ -420,7 +420,7 @@ namespace EnChDictory
             if (listBox2.Items.Count <= 2)
             {
                 TextBlock message = new TextBlock() {  TextWrapping=TextWrapping.Wrap};
-                message.Text = string.Format("未找到任何信息！");
+                message.Text = "未找到任何信息！";
                 listBox2.Items.Add(message);
             }
         }

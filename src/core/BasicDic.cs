@@ -48,7 +48,7 @@ namespace EnChDictory.core
                 StreamReader stream;
                 try
                 {
-                    stream = new StreamReader(e.Result); ;
+                    stream = new StreamReader(e.Result);
                 }
                 catch
                 {
@@ -74,7 +74,7 @@ namespace EnChDictory.core
                                 value = reader.Value;
                                 if (dics.ContainsKey(key))
                                 {
-                                    dics.Add(string.Format("{0}", key), value);
+                                    dics.Add(key, value);
                                 }
                                 else
                                 {
@@ -100,7 +100,7 @@ namespace EnChDictory.core
             int count = 0;
             foreach (string key in dics.Keys)
             {
-                if (key.ToString().StartsWith(startName))
+                if (key.StartsWith(startName))
                 {
                     count += 1;
                 }

@@ -8,7 +8,6 @@ using System.Windows.Media.Animation;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.IO;
-using System.Windows;
 using System.Windows.Threading; 
  
  
@@ -60,9 +59,8 @@ namespace EnChDictory.core
         {
 
             WebClient wc = new WebClient();
-            Uri uri = new Uri(string.Format("http://dict.qq.com/dict?q={0}", Uri.EscapeDataString(keys)));
             wc.OpenReadCompleted += new OpenReadCompletedEventHandler(wc_OpenReadCompleted);
-            wc.OpenReadAsync(uri);
+            wc.OpenReadAsync(new Uri(string.Format("http://dict.qq.com/dict?q={0}", Uri.EscapeDataString(keys))));
      
 
         }
@@ -114,7 +112,7 @@ namespace EnChDictory.core
                 // can go on.
                 try
                 {
-                    switch ((JsonToken)reader.TokenType)
+                    switch (reader.TokenType)
                     {
                         case JsonToken.EndArray:
                             {
@@ -156,7 +154,7 @@ namespace EnChDictory.core
                                     // and both break forms become CRLF. A value is stored only if
                                     // its property key exists, and lastvalue then advances for the
                                     // next key.
-                                    main[lastkey] = System.Net.HttpUtility.HtmlDecode(((Object)reader.Value).ToString()).Replace("<b>","").Replace("</b>","").Replace("<br/>","\r\n").Replace("<br>","\r\n").Replace("&nbsp", " "); ;
+                                    main[lastkey] = System.Net.HttpUtility.HtmlDecode(reader.Value.ToString()).Replace("<b>","").Replace("</b>","").Replace("<br/>","\r\n").Replace("<br>","\r\n").Replace("&nbsp", " ");
                                     ++lastvalue;
 
                                 
